@@ -1,8 +1,6 @@
 using Colossal;
-using Colossal.Core;
 using Colossal.IO.AssetDatabase;
 using Colossal.Localization;
-using Game.Input;
 using Game.Modding;
 using Game.Prefabs;
 using Game.SceneFlow;

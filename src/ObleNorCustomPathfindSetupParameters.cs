@@ -6,27 +6,18 @@ using Game.Pathfind;
 using Game.Simulation;
 using System;
 using System.Collections.Generic;
-using Colossal.Mathematics;
 using Game.Prefabs;
-using Game.Serialization;
-using Game.Tools;
 using System.Runtime.CompilerServices;
 
-using Game.Creatures;
 using Game.Vehicles;
 using Game.Net;
 using Unity.Entities;
 using Unity.Collections;
 using Unity.Mathematics;
-using Game.Rendering;
-using Colossal.Entities;
 
 using System.Reflection.Emit;
 using Game.Buildings;
-using Game.Routes;
-using Colossal.Collections;
 using Game.Citizens;
-using Game.Companies;
 using Random = Unity.Mathematics.Random;
 
 namespace PelriRex.NordaDex
