@@ -18,8 +18,6 @@ namespace Colossal
     public interface IDictionarySource
     {
         IEnumerable<KeyValuePair<string, string>> ReadEntries(IList<IDictionaryEntryError> errors, Dictionary<string, int> indexCounts);
-
-        void Unload();
     }
 }
 

@@ -7,7 +7,7 @@ using Unity.Collections;
 
 namespace Unity.Entities
 {
-    public readonly record struct Entity(int Index, int Version)
+    public readonly record struct Entity(int Index)
     {
         public static readonly Entity Null = default;
     }
@@ -40,7 +40,7 @@ namespace Unity.Entities
             return store;
         }
 
-        public Entity CreateEntity() => new Entity(m_NextIndex++, 1);
+        public Entity CreateEntity() => new Entity(m_NextIndex++);
 
         public void AddComponentData<T>(Entity entity, T data) where T : struct, IComponentData => Store(typeof(T))[entity] = data;
 
@@ -197,7 +197,7 @@ namespace Unity.Mathematics
             m_State = seed == 0 ? 0x6E624EB7u : seed;
         }
 
-        public uint NextUInt()
+        private uint NextUInt()
         {
             m_State ^= m_State << 13;
             m_State ^= m_State >> 17;
