@@ -47,12 +47,15 @@ namespace PelriRex.NordaDex
                 Take(taken, EntityManager.GetComponentData<HomelessHousehold>(homeless[i]).m_TempHome, 1);
             }
 
+            NativeArray<Entity> homes = m_ResidentialQuery.ToEntityArray(Allocator.Temp);
+            NativeArray<Entity> parks = m_ParkQuery.ToEntityArray(Allocator.Temp);
+            NativeArray<Entity> abandoned = m_AbandonedQuery.ToEntityArray(Allocator.Temp);
             NativeArray<Entity> seekers = m_SeekerQuery.ToEntityArray(Allocator.Temp);
             for (int i = 0; i < seekers.Length; ++i)
             {
                 Entity household = seekers[i];
                 bool isHomeless = EntityManager.HasComponent<HomelessHousehold>(household);
-                Entity home = FindRoom(m_ResidentialQuery, taken, building => EntityManager.GetComponentData<ResidentialProperty>(building).m_Units);
+                Entity home = FindRoom(homes, taken, building => EntityManager.GetComponentData<ResidentialProperty>(building).m_Units);
 
                 if (home != Entity.Null)
                 {
@@ -72,10 +75,10 @@ namespace PelriRex.NordaDex
                     Entity shelter = Entity.Null;
                     if (ObleNorTrafficCustomMod.Settings.AllowHomeless)
                     {
-                        shelter = FindRoom(m_ParkQuery, taken, building => EntityManager.GetComponentData<Park>(building).m_Capacity);
+                        shelter = FindRoom(parks, taken, building => EntityManager.GetComponentData<Park>(building).m_Capacity);
                         if (shelter == Entity.Null)
                         {
-                            shelter = FindRoom(m_AbandonedQuery, taken, building => EntityManager.GetComponentData<Abandoned>(building).m_Capacity);
+                            shelter = FindRoom(abandoned, taken, building => EntityManager.GetComponentData<Abandoned>(building).m_Capacity);
                         }
                     }
 
@@ -93,6 +96,9 @@ namespace PelriRex.NordaDex
             }
             renters.Dispose();
             homeless.Dispose();
+            homes.Dispose();
+            parks.Dispose();
+            abandoned.Dispose();
             seekers.Dispose();
         }
 
@@ -101,9 +107,8 @@ namespace PelriRex.NordaDex
             taken[building] = taken.GetValueOrDefault(building) + count;
         }
 
-        private static Entity FindRoom(EntityQuery query, Dictionary<Entity, int> taken, Func<Entity, int> capacity)
+        private static Entity FindRoom(NativeArray<Entity> buildings, Dictionary<Entity, int> taken, Func<Entity, int> capacity)
         {
-            NativeArray<Entity> buildings = query.ToEntityArray(Allocator.Temp);
             for (int i = 0; i < buildings.Length; ++i)
             {
                 if (taken.GetValueOrDefault(buildings[i]) < capacity(buildings[i]))
