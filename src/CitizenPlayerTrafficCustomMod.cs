@@ -228,7 +228,7 @@ namespace PelriRex.NordaDex
 
         [HarmonyPatch(typeof(HouseholdBehaviorSystem), "OnCreate")]
         [HarmonyPrefix]
-        public static bool OnCreate(CitizenPresenceSystem __instance)
+        public static bool OnCreate(HouseholdBehaviorSystem __instance)
         {
             // Returning true lets the original OnCreate run as well, so both the game system and
             // the replacement are set up.

@@ -16,7 +16,7 @@ namespace PelriRex.NordaDex
     /// character for character. A section whose name does not match is not placed by this order.
     /// </summary>
     [FileLocation("RANDOM TRAFFIC CUSTOM MOD")]
-    [SettingsUIGroupOrder("OBLENOR CUSTOM MOD", "RUSH HOUR CUSTOM MOD", "RANDOM TRAFFIC CUSTOM MOD", "USE VANILLA STYLE PATHFIND", "TRAFFIC PREFERENCE CUSTOM MOD", "EXPERIMAENTAL MOD")]
+    [SettingsUIGroupOrder("OBLENOR CUSTOM MOD", "RUSH HOUR CUSTOM MOD", "RANDOM TRAFFIC CUSTOM MOD", "USE VANILLA STYLE PATHFIND", "TRAFFIC PREFERENCE CUSTOM MOD", "EXPERIMENTAL MOD")]
     [SettingsUIShowGroupName]
     public class CustomSettings : ModSetting
     {

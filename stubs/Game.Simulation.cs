@@ -163,11 +163,4 @@ namespace Game.Simulation
         {
         }
     }
-
-    public class CitizenPresenceSystem : GameSystemBase
-    {
-        protected override void OnUpdate()
-        {
-        }
-    }
 }
