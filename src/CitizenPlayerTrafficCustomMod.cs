@@ -73,7 +73,7 @@ namespace PelriRex.NordaDex
         // PathfindSetupSystem
         [HarmonyPatch(typeof(PathfindSetupSystem), "OnCreate")]
         [HarmonyPrefix]
-        public static bool OnUpdate(PathfindSetupSystem __instance)
+        public static bool OnCreate(PathfindSetupSystem __instance)
         {
             // Returning false from a Harmony prefix skips the game's own method. Whatever Create
             // returns decides whether the original OnCreate still runs.

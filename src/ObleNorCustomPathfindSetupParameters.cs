@@ -138,23 +138,23 @@ namespace PelriRex.NordaDex
                 // this one generator.
                 m_Random = RandomSeed.Next().GetRandom((int)___m_SimulationSystem.frameIndex);
 
-                for (int index1 = 0; index1 < ___m_ActiveQueues.Count; ++index1)
+                for (int queueIndex = 0; queueIndex < ___m_ActiveQueues.Count; ++queueIndex)
                 {
                     // NativeQueue is a handle to native memory, so this struct copy still works on
                     // the list's real queue.
-                    SetupQueue activeQueue = ___m_ActiveQueues[index1];
+                    SetupQueue activeQueue = ___m_ActiveQueues[queueIndex];
                     {
                         // Each pass peeks the head, dequeues it and enqueues the rewritten item at
                         // the tail. Count therefore stays the same, and after Count passes every
                         // item has been handled once, in its original order.
                         for (int i = 0; i < activeQueue.m_Queue.Count; ++i)
                         { 
-                            SetupQueueItem setupQueueItem1 = activeQueue.m_Queue.Peek();
-                            PathfindParameters parameters = setupQueueItem1.m_Parameters;
-                            SetupQueueTarget destination = setupQueueItem1.m_Destination;
-                            SetupQueueTarget origin = setupQueueItem1.m_Origin;
+                            SetupQueueItem queuedItem = activeQueue.m_Queue.Peek();
+                            PathfindParameters parameters = queuedItem.m_Parameters;
+                            SetupQueueTarget destination = queuedItem.m_Destination;
+                            SetupQueueTarget origin = queuedItem.m_Origin;
                             SetupTargetType destinationType = destination.m_Type;
-                            SetupTargetType originType = setupQueueItem1.m_Origin.m_Type;
+                            SetupTargetType originType = queuedItem.m_Origin.m_Type;
                             CustomSettings customSettings = ObleNorTrafficCustomMod.Settings;
 
                             if (destinationType == SetupTargetType.ResourceSeller)
@@ -257,7 +257,7 @@ namespace PelriRex.NordaDex
                             {
                                 m_Destination = destination,
                                 m_Origin = origin,
-                                m_Owner = setupQueueItem1.m_Owner,
+                                m_Owner = queuedItem.m_Owner,
                                 m_Parameters = parameters
                             };
                             activeQueue.m_Queue.Dequeue();
@@ -270,9 +270,9 @@ namespace PelriRex.NordaDex
             return true;
         }
 
-        private static bool HasCar(PathMethod m_Methods)
+        private static bool HasCar(PathMethod methods)
         {
-            if ((m_Methods & PathMethod.Parking) != 0)
+            if ((methods & PathMethod.Parking) != 0)
             {
                 return true;
             }
@@ -287,17 +287,17 @@ namespace PelriRex.NordaDex
         /// </summary>
         private static PathfindParameters GetParameters(CustomSettings customSettings, PathfindParameters pathfindParameters)
         {
-            CustomSettingValue customSettingValue = UpdateCustomSettingValue(customSettings);
+            CustomSettingValue customSettingValue = GetCustomSettingValue(customSettings);
 
-            int num = customSettingValue.m_PreferTaxi + customSettingValue.m_PreferTransport;
-            if (num < 1)
+            int totalWeight = customSettingValue.m_PreferTaxi + customSettingValue.m_PreferTransport;
+            if (totalWeight < 1)
             {
                 pathfindParameters.m_Methods = PathMethod.Pedestrian;
                 pathfindParameters.m_MaxCost = 0.1f * ObleNorMaxCost;
 
                 return pathfindParameters;
             }
-            else if (m_Random.NextInt(num) + 1 - customSettingValue.m_PreferTaxi < 1)
+            else if (m_Random.NextInt(totalWeight) + 1 - customSettingValue.m_PreferTaxi < 1)
             {
                 pathfindParameters.m_Methods = PathMethod.Pedestrian | PathMethod.Taxi;
                 pathfindParameters.m_MaxCost = 5f * ObleNorMaxCost;
@@ -316,7 +316,7 @@ namespace PelriRex.NordaDex
         /// <summary>
         /// Any value other than the five named levels maps to weight 0.
         /// </summary>
-        private static CustomSettingValue UpdateCustomSettingValue(CustomSettings customSettings)
+        private static CustomSettingValue GetCustomSettingValue(CustomSettings customSettings)
         {
             int preferTaxi;
             if (customSettings.PreferTaxi == CustomSettings.PreferTraffic.VeryLow)
