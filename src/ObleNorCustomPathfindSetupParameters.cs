@@ -73,7 +73,7 @@ namespace PelriRex.NordaDex
             // clamp keeps it at least 2.
             population = math.min(200000, population);
 
-            float populationRate = (float)(math.log(-(population - 200000.0f) * 0.0001f + 2.0f) / 4.0f + 0.3f);
+            float populationRate = math.log(-(population - 200000.0f) * 0.0001f + 2.0f) / 4.0f + 0.3f;
 
             return populationRate;
         }
@@ -221,7 +221,7 @@ namespace PelriRex.NordaDex
                                     {
                                         parameters.m_MaxCost = ObleNorMaxCost * 10f;
                                     }
-                                    else if (originType == SetupTargetType.TaxiRequest && !customSettings.UseVanillaStylePathFind && ObleNorTrafficCustomMod.Settings.PreferTaxi == 0)
+                                    else if (originType == SetupTargetType.TaxiRequest && !customSettings.UseVanillaStylePathFind && customSettings.PreferTaxi == CustomSettings.PreferTraffic.None)
                                     {
                                         parameters.m_MaxCost = 1f;
                                     }
@@ -247,7 +247,7 @@ namespace PelriRex.NordaDex
                                         }
                                     }
                                 }
-                                else if (destinationType == SetupTargetType.Taxi && !customSettings.UseVanillaStylePathFind && ObleNorTrafficCustomMod.Settings.PreferTaxi == 0)
+                                else if (destinationType == SetupTargetType.Taxi && !customSettings.UseVanillaStylePathFind && customSettings.PreferTaxi == CustomSettings.PreferTraffic.None)
                                 {
                                     parameters.m_MaxCost = 1f;
                                 }
@@ -385,9 +385,7 @@ namespace PelriRex.NordaDex
 
             // NextInt(30) returns 0..29, and each of these maps to one resource with equal chance,
             // so the default case is never reached.
-            int randomResourceResult2 = random.NextInt(30);
-
-            switch (randomResourceResult2)
+            switch (random.NextInt(30))
             {
                 case 0:
                     return Resource.Grain; // 1L << 1;
